@@ -1,0 +1,160 @@
+using System;
+using System.ComponentModel;
+using System.IO;
+using System.Security.Cryptography;
+using System.Text;
+
+namespace CryptoLight
+{
+    public class AESCryptography
+    {
+        private static int chunkSize = 1048576;
+
+        public void Encrypt(string Input, string passPhrase, bool repProg = true)
+        {
+            int keyLength = (int)Properties.Settings.Default["AESKeyLength"];
+
+            using (RNGCryptoServiceProvider rng = new RNGCryptoServiceProvider())
+            {
+                byte[] randomBytes = new byte[16];
+                rng.GetBytes(randomBytes);
+
+                Rfc2898DeriveBytes rfc = new System.Security.Cryptography.Rfc2898DeriveBytes(passPhrase, randomBytes);
+                byte[] key = rfc.GetBytes(keyLength / 8);
+
+                int numberCounter = 0;
+
+                using (FileStream file = File.OpenWrite(Input.Substring(0, Input.LastIndexOf('.')) + Input.Substring(Input.LastIndexOf('.')) + ".aent"))
+                {
+                    using (FileStream inputStream = File.OpenRead(Input))
+                    {
+                        AesCryptoServiceProvider aes = new AesCryptoServiceProvider();
+                        aes.GenerateIV();
+
+                        UnicodeEncoding enc = new UnicodeEncoding();
+                        file.Write(enc.GetBytes(keyLength.ToString()), 0, enc.GetBytes(keyLength.ToString()).Length);
+
+                        file.Write(BitConverter.GetBytes(inputStream.Length), 0, 8);
+                        file.Write(randomBytes, 0, 16);
+                        file.Write(aes.IV, 0, 16);
+
+                        aes.Mode = CipherMode.CBC;
+
+                        ICryptoTransform encryptor = aes.CreateEncryptor(key, aes.IV);
+                        var cs = new CryptoStream(file, encryptor, CryptoStreamMode.Write);
+
+                        BackgroundWorker worker;
+
+                        if (repProg) { worker = PasswordEnter.worker; } else { worker = new BackgroundWorker(); }
+
+                        for (long pos = 0; pos < inputStream.Length; pos += chunkSize)
+                        {
+                            byte[] buffer = new byte[chunkSize];
+                            int numBytesRead = 0;
+
+                            while ((numBytesRead = inputStream.Read(buffer, 0, chunkSize)) > 0)
+                            {
+                                numberCounter++;
+
+                                if (repProg) { worker.ReportProgress(numberCounter); }
+
+                                if (numBytesRead != chunkSize)
+                                {
+                                    for (int i = numBytesRead; i < chunkSize; i++)
+                                    {
+                                        buffer[i] = 0;
+                                    }
+                                }
+
+                                cs.Write(buffer, 0, numBytesRead);
+                            }
+
+                            numBytesRead = inputStream.Read(buffer, 0, chunkSize);
+
+                            cs.Write(buffer, 0, numBytesRead);
+                        }
+
+                        cs.FlushFinalBlock();
+
+                        // Dispose items
+                        cs.Dispose();
+                        encryptor.Dispose();
+                        aes.Dispose();
+                        rfc.Dispose();
+
+                        File.SetCreationTime(Input + ".aent", File.GetCreationTime(Input));
+                        File.SetLastWriteTime(Input + ".aent", File.GetLastWriteTime(Input));
+
+                        if (repProg) { worker.ReportProgress(-111); }
+                    }
+                }
+            }
+        }
+
+        public void Decrypt(string Input, string passPhrase, bool open, bool repProg = true)
+        {
+            FileStream file = File.OpenRead(Input);
+
+            UnicodeEncoding enc = new UnicodeEncoding();
+
+            byte[] keyLength = new byte[6];
+            file.Read(keyLength, 0, 6);
+
+            int keyyLength = int.Parse(enc.GetString(keyLength));
+
+            byte[] tempOriginalLength = new byte[8];
+            file.Read(tempOriginalLength, 0, 8);
+
+            byte[] passwordBytes = new byte[16];
+            file.Read(passwordBytes, 0, 16);
+
+            var rfc = new Rfc2898DeriveBytes(passPhrase, passwordBytes);
+            byte[] key = rfc.GetBytes(keyyLength / 8);
+
+            FileStream outputStream;
+            string outputPath;
+
+            if (!open) { outputPath = Input.Remove(Input.Length - 5); outputStream = File.OpenWrite(outputPath); }
+            else { outputPath = Path.GetTempPath() + "{NR6T7YHYGFDGY77FM74766JTF63IJ78899DV884}\\" + Path.GetFileNameWithoutExtension(Input); outputStream = File.Create(outputPath); }
+
+            long origLength = BitConverter.ToInt64(tempOriginalLength, 0);
+
+            byte[] iv = new byte[16];
+            file.Read(iv, 0, 16);
+
+            AesCryptoServiceProvider aes = new AesCryptoServiceProvider();
+            aes.Mode = CipherMode.CBC;
+
+            BackgroundWorker worker;
+
+            if (repProg) { worker = PasswordEnter.worker; } else { worker = new BackgroundWorker(); }
+
+            var cs = new CryptoStream(outputStream, aes.CreateDecryptor(key, iv), CryptoStreamMode.Write);
+            int numberCounter = 0;
+
+            byte[] buffer = new byte[chunkSize];
+            int numBytesRead = 0;
+
+            while ((numBytesRead = file.Read(buffer, 0, chunkSize)) > 0)
+            {
+                numberCounter++;
+
+                if (repProg) { worker.ReportProgress(numberCounter); }
+
+                cs.Write(buffer, 0, numBytesRead);
+            }
+
+            cs.FlushFinalBlock();
+
+            // Close stream
+            file.Dispose();
+            outputStream.Dispose();
+
+            // Set file times
+            File.SetCreationTime(outputPath, File.GetCreationTime(Input));
+            File.SetLastWriteTime(outputPath, File.GetLastWriteTime(Input));
+
+            if (repProg) { worker.ReportProgress(-111); }
+        }
+    }
+}
