@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.IO;
+using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 
@@ -24,7 +25,7 @@ namespace CryptoLight
 
                 int numberCounter = 0;
 
-                using (FileStream file = File.OpenWrite(Input.Substring(0, Input.LastIndexOf('.')) + Input.Substring(Input.LastIndexOf('.')) + ".aent"))
+                using (FileStream file = File.OpenWrite(Input + ".aent"))
                 {
                     using (FileStream inputStream = File.OpenRead(Input))
                     {
@@ -155,6 +156,81 @@ namespace CryptoLight
             File.SetLastWriteTime(outputPath, File.GetLastWriteTime(Input));
 
             if (repProg) { worker.ReportProgress(-111); }
+        }
+    }
+    public class RSACryptography
+    {
+        public void Encrypt(string Input, int keyLength)
+        {
+            using (RSACryptoServiceProvider rsa = KeyPair(keyLength))
+            using (AesCryptoServiceProvider aes = new AesCryptoServiceProvider())
+            using (FileStream inputStream = File.OpenRead(Input))
+            using (FileStream file = File.Create(Input + ".aent"))
+            {
+                UnicodeEncoding enc = new UnicodeEncoding();
+                file.Write(enc.GetBytes(keyLength.ToString()), 0, enc.GetBytes(keyLength.ToString()).Length);
+
+                // RSA encrypts only a short block: the AES key and IV that encrypt the data
+                byte[] keyAndIV = new byte[aes.Key.Length + 16];
+                aes.Key.CopyTo(keyAndIV, 0);
+                aes.IV.CopyTo(keyAndIV, aes.Key.Length);
+                file.Write(rsa.Encrypt(keyAndIV, true), 0, keyLength / 8);
+
+                aes.Mode = CipherMode.CBC;
+
+                using (var cs = new CryptoStream(file, aes.CreateEncryptor(), CryptoStreamMode.Write))
+                {
+                    inputStream.CopyTo(cs);
+                }
+            }
+
+            File.SetCreationTime(Input + ".aent", File.GetCreationTime(Input));
+            File.SetLastWriteTime(Input + ".aent", File.GetLastWriteTime(Input));
+        }
+
+        public void Decrypt(string Input, bool open)
+        {
+            string outputPath;
+
+            if (!open) { outputPath = Input.Remove(Input.Length - 5); }
+            else { outputPath = Path.GetTempPath() + "{NR6T7YHYGFDGY77FM74766JTF63IJ78899DV884}\\" + Path.GetFileNameWithoutExtension(Input); }
+
+            using (FileStream file = File.OpenRead(Input))
+            using (AesCryptoServiceProvider aes = new AesCryptoServiceProvider())
+            {
+                UnicodeEncoding enc = new UnicodeEncoding();
+
+                byte[] keyLength = new byte[8];
+                file.Read(keyLength, 0, 8);
+
+                int keyyLength = int.Parse(enc.GetString(keyLength));
+
+                byte[] encryptedKey = new byte[keyyLength / 8];
+                file.Read(encryptedKey, 0, encryptedKey.Length);
+
+                byte[] keyAndIV;
+
+                using (RSACryptoServiceProvider rsa = KeyPair(keyyLength)) { keyAndIV = rsa.Decrypt(encryptedKey, true); }
+
+                aes.Mode = CipherMode.CBC;
+                aes.Key = keyAndIV.Take(keyAndIV.Length - 16).ToArray();
+                aes.IV = keyAndIV.Skip(keyAndIV.Length - 16).ToArray();
+
+                using (var cs = new CryptoStream(File.Create(outputPath), aes.CreateDecryptor(), CryptoStreamMode.Write))
+                {
+                    file.CopyTo(cs);
+                }
+            }
+
+            // Set file times
+            File.SetCreationTime(outputPath, File.GetCreationTime(Input));
+            File.SetLastWriteTime(outputPath, File.GetLastWriteTime(Input));
+        }
+
+        // Each key length has its own key pair, kept on this machine in a key container made on first use
+        private static RSACryptoServiceProvider KeyPair(int keyLength)
+        {
+            return new RSACryptoServiceProvider(keyLength, new CspParameters { KeyContainerName = "CryptoLight" + keyLength });
         }
     }
 }

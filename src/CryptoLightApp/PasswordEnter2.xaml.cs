@@ -1,0 +1,68 @@
+using System.ComponentModel;
+using System.Diagnostics;
+using System.IO;
+using System.Windows;
+
+namespace CryptoLight
+{
+    public partial class PasswordEnter2 : Window
+    {
+        private string args;
+
+        private BackgroundWorker worker = new BackgroundWorker();
+
+        // RSA asks for no password: the work starts at once, shown or not (App shows this window only for large files)
+        public PasswordEnter2(string files, string seder, bool closeA)
+        {
+            InitializeComponent();
+
+            if (seder == "main" || App.args[0] == "/ee")
+            {
+                if (seder == "main") { args = files; } else { args = App.args[1]; }
+
+                Title = "Encrypt";
+
+                worker.DoWork += delegate (object obj, DoWorkEventArgs param)
+                {
+                    new RSACryptography().Encrypt(args, (int)Properties.Settings.Default["RSAKeyLength"]);
+                    File.Delete(args);
+                };
+            }
+            else if (App.args[0] == "/o")
+            {
+                Title = "Open";
+
+                Directory.CreateDirectory(Path.GetTempPath() + "\\{NR6T7YHYGFDGY77FM74766JTF63IJ78899DV884}");
+
+                worker.DoWork += delegate (object obj, DoWorkEventArgs param)
+                {
+                    string tempFile = Path.GetTempPath() + "{NR6T7YHYGFDGY77FM74766JTF63IJ78899DV884}\\" + Path.GetFileNameWithoutExtension(App.args[1]);
+
+                    new RSACryptography().Decrypt(App.args[1], true);
+
+                    // Open the decrypted copy, and delete it once its program exits
+                    Process.Start(tempFile).WaitForExit();
+                    File.Delete(tempFile);
+                };
+            }
+            else
+            {
+                Title = "Decrypt";
+
+                worker.DoWork += delegate (object obj, DoWorkEventArgs param)
+                {
+                    new RSACryptography().Decrypt(App.args[0], false);
+                    File.Delete(App.args[0]);
+                };
+            }
+
+            worker.RunWorkerCompleted += delegate
+            {
+                Hide();
+                Application.Current.Shutdown();
+            };
+
+            worker.RunWorkerAsync();
+        }
+    }
+}
