@@ -140,6 +140,8 @@ namespace CryptoLight
                     }
 
                     File.Delete(args[1]);
+
+                    Application.Current.Shutdown();
                 }
             }
             else if (args[0] == "/dlib")
