@@ -158,6 +158,7 @@ namespace CryptoLight
             if (repProg) { worker.ReportProgress(-111); }
         }
     }
+
     public class RSACryptography
     {
         public void Encrypt(string Input, int keyLength)
