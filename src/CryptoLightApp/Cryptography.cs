@@ -25,7 +25,7 @@ namespace CryptoLight
 
                 int numberCounter = 0;
 
-                using (FileStream file = File.OpenWrite(Input + ".aent"))
+                using (FileStream file = File.Create(Input + ".aent"))
                 {
                     using (FileStream inputStream = File.OpenRead(Input))
                     {
@@ -115,7 +115,7 @@ namespace CryptoLight
             FileStream outputStream;
             string outputPath;
 
-            if (!open) { outputPath = Input.Remove(Input.Length - 5); outputStream = File.OpenWrite(outputPath); }
+            if (!open) { outputPath = Input.Remove(Input.Length - 5); outputStream = File.Create(outputPath); }
             else { outputPath = Path.GetTempPath() + "{NR6T7YHYGFDGY77FM74766JTF63IJ78899DV884}\\" + Path.GetFileNameWithoutExtension(Input); outputStream = File.Create(outputPath); }
 
             long origLength = BitConverter.ToInt64(tempOriginalLength, 0);
@@ -145,7 +145,9 @@ namespace CryptoLight
                 cs.Write(buffer, 0, numBytesRead);
             }
 
-            cs.FlushFinalBlock();
+            // A wrong password fails here, at the padding: delete what it wrote
+            try { cs.FlushFinalBlock(); }
+            catch (CryptographicException) { file.Dispose(); outputStream.Dispose(); File.Delete(outputPath); throw; }
 
             // Close stream
             file.Dispose();

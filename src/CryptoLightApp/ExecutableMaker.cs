@@ -36,10 +36,12 @@ class Program
 
             string outputPath = Path.Combine(Path.GetDirectoryName(assembly.Location), name.Remove(name.Length - 5));
 
+            // Decrypt whole before writing: a wrong password fails at the end, and then writes nothing
             using (CryptoStream cs = new CryptoStream(file.BaseStream, aes.CreateDecryptor(key, iv), CryptoStreamMode.Read))
-            using (FileStream outputStream = File.Create(outputPath))
+            using (MemoryStream outputStream = new MemoryStream())
             {
                 cs.CopyTo(outputStream);
+                File.WriteAllBytes(outputPath, outputStream.ToArray());
             }
         }
     }

@@ -25,9 +25,10 @@ namespace CryptoLight.Tests
         {
             string file = NewFile("notes");
 
-            // as /elib FILE /AES PASSWORD, then /dlib FILE.aent /AES PASSWORD
+            // as /elib FILE /AES PASSWORD, then /dlib FILE.aent /AES PASSWORD, each over an older, longer file of the name it writes
+            File.WriteAllBytes(file + ".aent", new byte[4096]);
             new AESCryptography().Encrypt(file, "correct horse", false);
-            File.Delete(file);
+            File.WriteAllText(file, Text + Text);
             new AESCryptography().Decrypt(file + ".aent", "correct horse", false, false);
             File.Delete(file + ".aent");
 
@@ -41,13 +42,8 @@ namespace CryptoLight.Tests
             new AESCryptography().Encrypt(file, "correct horse", false);
             File.Delete(file);
 
-            try { new AESCryptography().Decrypt(file + ".aent", "wrong horse", false, false); }
-            catch (CryptographicException) { }
-
-            // Decrypt leaves its output stream open when it throws: let the finalizer close it
-            GC.Collect();
-            GC.WaitForPendingFinalizers();
-            Assert.NotEqual(Text, File.Exists(file) ? File.ReadAllText(file) : null);
+            Assert.Throws<CryptographicException>(() => new AESCryptography().Decrypt(file + ".aent", "wrong horse", false, false));
+            Assert.False(File.Exists(file));
         }
 
         [Fact]
@@ -79,13 +75,19 @@ namespace CryptoLight.Tests
             ExecutableMaker.CompileCSharpCode(file + ".aent");
             File.Delete(file + ".aent");
 
-            var start = new ProcessStartInfo("mono", "\"" + file + ".exe\"") { UseShellExecute = false, RedirectStandardInput = true };
-            using (Process program = Process.Start(start))
+            void Run(string password)
             {
-                program.StandardInput.WriteLine("correct horse");
-                program.WaitForExit();
+                var start = new ProcessStartInfo("mono", "\"" + file + ".exe\"") { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardError = true };
+                using (Process program = Process.Start(start))
+                {
+                    program.StandardInput.WriteLine(password);
+                    program.WaitForExit();
+                }
             }
 
+            Run("wrong horse");
+            Assert.False(File.Exists(file));
+            Run("correct horse");
             Assert.Equal(Text, File.ReadAllText(file));
         }
     }
