@@ -133,13 +133,13 @@ namespace CryptoLight
                     if (args[2] == "/AES")
                     {
                         new AESCryptography().Encrypt(args[1], args[3], false);
+                        File.Delete(args[1]);
                     }
                     else if (args[2] == "/RSA")
                     {
                         new RSACryptography().Encrypt(args[1], Convert.ToInt32(args[3]));
+                        File.Delete(args[1]);
                     }
-
-                    File.Delete(args[1]);
 
                     Application.Current.Shutdown();
                 }
@@ -157,13 +157,13 @@ namespace CryptoLight
                         if (args[2] == "/AES")
                         {
                             new AESCryptography().Decrypt(info.FullName, args[3], false, false);
+                            info.Delete();
                         }
                         else if (args[2] == "/RSA")
                         {
                             new RSACryptography().Decrypt(info.FullName, false);
+                            info.Delete();
                         }
-
-                        info.Delete();
                     }
 
                     Application.Current.Shutdown();
@@ -173,13 +173,13 @@ namespace CryptoLight
                     if (args[2] == "/AES")
                     {
                         new AESCryptography().Decrypt(args[1], args[3], false, false);
+                        File.Delete(args[1]);
                     }
                     else if (args[2] == "/RSA")
                     {
                         new RSACryptography().Decrypt(args[1], false);
+                        File.Delete(args[1]);
                     }
-
-                    File.Delete(args[1]);
 
                     Application.Current.Shutdown();
                 }

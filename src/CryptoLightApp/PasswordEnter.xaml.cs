@@ -76,6 +76,7 @@ namespace CryptoLight
 
                         worker = new BackgroundWorker();
                         worker.WorkerReportsProgress = true;
+                        worker.RunWorkerCompleted += Worker_RunWorkerCompleted;
                         worker.ProgressChanged += delegate (object seder, ProgressChangedEventArgs k)
                         {
                             if (k.ProgressPercentage != -111) { prog.Value = k.ProgressPercentage; }
@@ -126,6 +127,7 @@ namespace CryptoLight
 
                         worker = new BackgroundWorker();
                         worker.WorkerReportsProgress = true;
+                        worker.RunWorkerCompleted += Worker_RunWorkerCompleted;
                         worker.ProgressChanged += delegate (object seder, ProgressChangedEventArgs k)
                         {
                             if (k.ProgressPercentage != -111) { prog.Value = k.ProgressPercentage; }
@@ -137,7 +139,8 @@ namespace CryptoLight
                                 Process execute = new Process();
                                 execute.StartInfo.FileName = tempFile;
                                 execute.EnableRaisingEvents = true;
-                                execute.Start();
+                                // A program that was already running returns no process to wait for: the copy stays until Clear temporary data
+                                if (!execute.Start()) { Application.Current.Shutdown(); return; }
 
                                 Hide();
 
@@ -209,6 +212,7 @@ namespace CryptoLight
 
                         worker = new BackgroundWorker();
                         worker.WorkerReportsProgress = true;
+                        worker.RunWorkerCompleted += Worker_RunWorkerCompleted;
 
                         worker.ProgressChanged += delegate (object seder, ProgressChangedEventArgs k)
                         {
@@ -252,6 +256,16 @@ namespace CryptoLight
                 {
                     strength.Visibility = Visibility.Hidden;
                 }
+            }
+        }
+
+        // The work ends here when it fails, as with a wrong password: show why and close this window
+        private void Worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            if (e.Error != null)
+            {
+                System.Windows.MessageBox.Show(e.Error.Message);
+                Close();
             }
         }
 

@@ -40,9 +40,9 @@ namespace CryptoLight
 
                     new RSACryptography().Decrypt(App.args[1], true);
 
-                    // Open the decrypted copy, and delete it once its program exits
-                    Process.Start(tempFile).WaitForExit();
-                    File.Delete(tempFile);
+                    // Open the decrypted copy, and delete it once its program exits; a program that was already running returns no process to wait for, and the copy stays until Clear temporary data
+                    Process program = Process.Start(tempFile);
+                    if (program != null) { program.WaitForExit(); File.Delete(tempFile); }
                 };
             }
             else
@@ -56,8 +56,10 @@ namespace CryptoLight
                 };
             }
 
-            worker.RunWorkerCompleted += delegate
+            worker.RunWorkerCompleted += delegate (object obj, RunWorkerCompletedEventArgs param)
             {
+                if (param.Error != null) { MessageBox.Show(param.Error.Message); }
+
                 Hide();
                 Application.Current.Shutdown();
             };
