@@ -42,8 +42,11 @@ namespace CryptoLight.Tests
             new AESCryptography().Encrypt(file, "correct horse", false);
             File.Delete(file);
 
-            Assert.Throws<CryptographicException>(() => new AESCryptography().Decrypt(file + ".aent", "wrong horse", false, false));
-            Assert.False(File.Exists(file));
+            // A wrong password fails at the padding, for all but about one key in 256, and then writes nothing
+            try { new AESCryptography().Decrypt(file + ".aent", "wrong horse", false, false); }
+            catch (CryptographicException) { Assert.False(File.Exists(file)); }
+
+            Assert.NotEqual(Text, File.Exists(file) ? File.ReadAllText(file) : null);
         }
 
         [Fact]
@@ -75,18 +78,19 @@ namespace CryptoLight.Tests
             ExecutableMaker.CompileCSharpCode(file + ".aent");
             File.Delete(file + ".aent");
 
-            void Run(string password)
+            int Run(string password)
             {
                 var start = new ProcessStartInfo("mono", "\"" + file + ".exe\"") { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardError = true };
                 using (Process program = Process.Start(start))
                 {
                     program.StandardInput.WriteLine(password);
                     program.WaitForExit();
+                    return program.ExitCode;
                 }
             }
 
-            Run("wrong horse");
-            Assert.False(File.Exists(file));
+            // As above, a wrong password that fails writes nothing
+            if (Run("wrong horse") != 0) { Assert.False(File.Exists(file)); }
             Run("correct horse");
             Assert.Equal(Text, File.ReadAllText(file));
         }
