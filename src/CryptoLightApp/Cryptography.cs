@@ -98,19 +98,19 @@ namespace CryptoLight
 
             UnicodeEncoding enc = new UnicodeEncoding();
 
-            byte[] keyLength = new byte[6];
-            file.Read(keyLength, 0, 6);
+            byte[] keyLengthBytes = new byte[6];
+            file.Read(keyLengthBytes, 0, 6);
 
-            int keyyLength = int.Parse(enc.GetString(keyLength));
+            int keyLength = int.Parse(enc.GetString(keyLengthBytes));
 
             byte[] tempOriginalLength = new byte[8];
             file.Read(tempOriginalLength, 0, 8);
 
-            byte[] passwordBytes = new byte[16];
-            file.Read(passwordBytes, 0, 16);
+            byte[] randomBytes = new byte[16];
+            file.Read(randomBytes, 0, 16);
 
-            var rfc = new Rfc2898DeriveBytes(passPhrase, passwordBytes);
-            byte[] key = rfc.GetBytes(keyyLength / 8);
+            var rfc = new Rfc2898DeriveBytes(passPhrase, randomBytes);
+            byte[] key = rfc.GetBytes(keyLength / 8);
 
             FileStream outputStream;
             string outputPath;
@@ -203,17 +203,17 @@ namespace CryptoLight
             {
                 UnicodeEncoding enc = new UnicodeEncoding();
 
-                byte[] keyLength = new byte[8];
-                file.Read(keyLength, 0, 8);
+                byte[] keyLengthBytes = new byte[8];
+                file.Read(keyLengthBytes, 0, 8);
 
-                int keyyLength = int.Parse(enc.GetString(keyLength));
+                int keyLength = int.Parse(enc.GetString(keyLengthBytes));
 
-                byte[] encryptedKey = new byte[keyyLength / 8];
+                byte[] encryptedKey = new byte[keyLength / 8];
                 file.Read(encryptedKey, 0, encryptedKey.Length);
 
                 byte[] keyAndIV;
 
-                using (RSACryptoServiceProvider rsa = KeyPair(keyyLength)) { keyAndIV = rsa.Decrypt(encryptedKey, true); }
+                using (RSACryptoServiceProvider rsa = KeyPair(keyLength)) { keyAndIV = rsa.Decrypt(encryptedKey, true); }
 
                 aes.Mode = CipherMode.CBC;
                 aes.Key = keyAndIV.Take(keyAndIV.Length - 16).ToArray();
