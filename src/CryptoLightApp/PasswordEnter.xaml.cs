@@ -15,21 +15,21 @@ namespace CryptoLight
     {
         public static int valuee = 0;
 
-        private string args;
+        private string file;
 
         public static BackgroundWorker worker;
 
         public static bool close = true;
 
-        public PasswordEnter(string files, string seder, bool closeA)
+        public PasswordEnter(string fileName, string sender, bool closeA)
         {
             close = closeA;
 
             InitializeComponent();
 
-            if (seder == "main" || App.args[0] == "/ee")
+            if (sender == "main" || App.args[0] == "/ee")
             {
-                if (seder == "main") { args = files; } else { args = App.args[1]; }
+                if (sender == "main") { file = fileName; } else { file = App.args[1]; }
 
                 Title = "Encrypt";
                 passworddd.Text = "Enter A Password To Encrypt The File";
@@ -56,7 +56,7 @@ namespace CryptoLight
                     {
                         try
                         {
-                            using (FileStream stream = File.Open(args, FileMode.Open))
+                            using (FileStream stream = File.Open(file, FileMode.Open))
                             {
                                 prog.Maximum = stream.Length / (1 * 1024 * 1024);
                             }
@@ -77,18 +77,18 @@ namespace CryptoLight
                         worker = new BackgroundWorker();
                         worker.WorkerReportsProgress = true;
                         worker.RunWorkerCompleted += Worker_RunWorkerCompleted;
-                        worker.ProgressChanged += delegate (object seder, ProgressChangedEventArgs k)
+                        worker.ProgressChanged += delegate (object obj, ProgressChangedEventArgs k)
                         {
                             if (k.ProgressPercentage != -111) { prog.Value = k.ProgressPercentage; }
                             else
                             {
                                 if (close)
                                 {
-                                    Hide(); File.Delete(args); Application.Current.Shutdown();
+                                    Hide(); File.Delete(file); Application.Current.Shutdown();
                                 }
                                 else
                                 {
-                                    ExecutableMaker.CompileCSharpCode(args + ".aent"); Hide(); File.Delete(args + ".aent"); Close();
+                                    ExecutableMaker.CompileCSharpCode(file + ".aent"); Hide(); File.Delete(file + ".aent"); Close();
                                 }
                             }
                         };
@@ -98,7 +98,7 @@ namespace CryptoLight
 
                         worker.DoWork += delegate (object obj, DoWorkEventArgs param)
                         {
-                            new AESCryptography().Encrypt(args, Password.Password);
+                            new AESCryptography().Encrypt(file, Password.Password);
                         };
 
                         worker.RunWorkerAsync();
@@ -128,7 +128,7 @@ namespace CryptoLight
                         worker = new BackgroundWorker();
                         worker.WorkerReportsProgress = true;
                         worker.RunWorkerCompleted += Worker_RunWorkerCompleted;
-                        worker.ProgressChanged += delegate (object seder, ProgressChangedEventArgs k)
+                        worker.ProgressChanged += delegate (object obj, ProgressChangedEventArgs k)
                         {
                             if (k.ProgressPercentage != -111) { prog.Value = k.ProgressPercentage; }
                             else
@@ -214,7 +214,7 @@ namespace CryptoLight
                         worker.WorkerReportsProgress = true;
                         worker.RunWorkerCompleted += Worker_RunWorkerCompleted;
 
-                        worker.ProgressChanged += delegate (object seder, ProgressChangedEventArgs k)
+                        worker.ProgressChanged += delegate (object obj, ProgressChangedEventArgs k)
                         {
                             if (k.ProgressPercentage != -111)
                             {
@@ -250,7 +250,7 @@ namespace CryptoLight
                 {
                     strength.Visibility = Visibility.Visible;
 
-                    ll();
+                    ShowPasswordStrength();
                 }
                 else
                 {
@@ -269,7 +269,7 @@ namespace CryptoLight
             }
         }
 
-        public void ll()
+        public void ShowPasswordStrength()
         {
             if (Password.Password.Length <= 4)
             {

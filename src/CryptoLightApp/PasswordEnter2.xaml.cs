@@ -7,25 +7,25 @@ namespace CryptoLight
 {
     public partial class PasswordEnter2 : Window
     {
-        private string args;
+        private string file;
 
         private BackgroundWorker worker = new BackgroundWorker();
 
         // RSA asks for no password: the work starts at once, shown or not (App shows this window only for large files)
-        public PasswordEnter2(string files, string seder, bool closeA)
+        public PasswordEnter2(string fileName, string sender, bool closeA)
         {
             InitializeComponent();
 
-            if (seder == "main" || App.args[0] == "/ee")
+            if (sender == "main" || App.args[0] == "/ee")
             {
-                if (seder == "main") { args = files; } else { args = App.args[1]; }
+                if (sender == "main") { file = fileName; } else { file = App.args[1]; }
 
                 Title = "Encrypt";
 
                 worker.DoWork += delegate (object obj, DoWorkEventArgs param)
                 {
-                    new RSACryptography().Encrypt(args, (int)Properties.Settings.Default["RSAKeyLength"]);
-                    File.Delete(args);
+                    new RSACryptography().Encrypt(file, (int)Properties.Settings.Default["RSAKeyLength"]);
+                    File.Delete(file);
                 };
             }
             else if (App.args[0] == "/o")
