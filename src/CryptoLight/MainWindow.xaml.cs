@@ -45,22 +45,22 @@ namespace CryptoLight
 
             DispatcherTimer timer = new DispatcherTimer();
             timer.Interval = TimeSpan.FromMilliseconds(20);
-            double ii = 1, ll = 0;
+            double homeOpacity = 1, encryptionOpacity = 0;
             Encryption.Visibility = Visibility.Visible;
 
 
             timer.Tick += delegate
             {
-                if (ll < 1)
+                if (encryptionOpacity < 1)
                 {
-                    if (ii > 0)
+                    if (homeOpacity > 0)
                     {
-                        ii -= 0.2;
-                        Home.Opacity = ii;
+                        homeOpacity -= 0.2;
+                        Home.Opacity = homeOpacity;
                         return;
                     }
-                    ll += 0.2;
-                    Encryption.Opacity = ll;
+                    encryptionOpacity += 0.2;
+                    Encryption.Opacity = encryptionOpacity;
                     return;
                 }
                 Home.Visibility = Visibility.Hidden;
@@ -103,21 +103,21 @@ namespace CryptoLight
         {
             DispatcherTimer timer = new DispatcherTimer();
             timer.Interval = TimeSpan.FromMilliseconds(20);
-            double ii = 0, ll = 1;
+            double homeOpacity = 0, encryptionOpacity = 1;
             Home.Visibility = Visibility.Visible;
             
             timer.Tick += delegate
             {
-                if (ii < 1)
+                if (homeOpacity < 1)
                 {                    
-                    if (ll > 0)
+                    if (encryptionOpacity > 0)
                     {
-                        ll -= 0.2;
-                        Encryption.Opacity = ll;
+                        encryptionOpacity -= 0.2;
+                        Encryption.Opacity = encryptionOpacity;
                         return;
                     }
-                    ii += 0.2;
-                    Home.Opacity = ii;
+                    homeOpacity += 0.2;
+                    Home.Opacity = homeOpacity;
                     return;
                 }
                 Encryption.Visibility = Visibility.Hidden;
@@ -133,7 +133,7 @@ namespace CryptoLight
             
             DispatcherTimer timer = new DispatcherTimer();
             timer.Interval = TimeSpan.FromMilliseconds(20);
-            double ii = 1, ll = 0;
+            double homeOpacity = 1, settingsOpacity = 0;
             Settings.Visibility = Visibility.Visible;
             
             if (Properties.Settings.Default.DefaultEncryption.ToString() == "RSA")
@@ -175,16 +175,16 @@ namespace CryptoLight
             
             timer.Tick += delegate
             {
-                if (ll < 1)
+                if (settingsOpacity < 1)
                 {
-                    if (ii > 0)
+                    if (homeOpacity > 0)
                     {
-                        ii -= 0.3;
-                        Home.Opacity = ii;
+                        homeOpacity -= 0.3;
+                        Home.Opacity = homeOpacity;
                         return;
                     }
-                    ll += 0.2;
-                    Settings.Opacity = ll;
+                    settingsOpacity += 0.2;
+                    Settings.Opacity = settingsOpacity;
                     return;
                 }
                 Home.Visibility = Visibility.Hidden;
@@ -242,21 +242,21 @@ namespace CryptoLight
             
             DispatcherTimer timer = new DispatcherTimer();
             timer.Interval = TimeSpan.FromMilliseconds(20);
-            double ii = 0, ll = 1;
+            double homeOpacity = 0, settingsOpacity = 1;
             Home.Visibility = Visibility.Visible;
 
             timer.Tick += delegate
             {
-                if (ii < 1)
+                if (homeOpacity < 1)
                 {
-                    if (ll > 0)
+                    if (settingsOpacity > 0)
                     {
-                        ll -= 0.3;
-                        Settings.Opacity = ll;
+                        settingsOpacity -= 0.3;
+                        Settings.Opacity = settingsOpacity;
                         return;
                     }
-                    ii += 0.3;
-                    Home.Opacity = ii;
+                    homeOpacity += 0.3;
+                    Home.Opacity = homeOpacity;
                     return;
                 }
                 Settings.Visibility = Visibility.Hidden;
@@ -273,21 +273,21 @@ namespace CryptoLight
             Properties.Settings.Default.Reload();
             DispatcherTimer timer = new DispatcherTimer();
             timer.Interval = TimeSpan.FromMilliseconds(20);
-            double ii = 0, ll = 1;
+            double homeOpacity = 0, settingsOpacity = 1;
             Home.Visibility = Visibility.Visible;
 
             timer.Tick += delegate
             {
-                if (ii < 1)
+                if (homeOpacity < 1)
                 {
-                    if (ll > 0)
+                    if (settingsOpacity > 0)
                     {
-                        ll -= 0.3;
-                        Settings.Opacity = ll;
+                        settingsOpacity -= 0.3;
+                        Settings.Opacity = settingsOpacity;
                         return;
                     }
-                    ii += 0.3;
-                    Home.Opacity = ii;
+                    homeOpacity += 0.3;
+                    Home.Opacity = homeOpacity;
                     return;
                 }
                 Settings.Visibility = Visibility.Hidden;
@@ -324,21 +324,21 @@ namespace CryptoLight
             active = false;
             DispatcherTimer timer = new DispatcherTimer();
             timer.Interval = TimeSpan.FromMilliseconds(20);
-            double ii = 0, ll = 1;
+            double goodbyeOpacity = 0, everythingOpacity = 1;
             EvElse.Visibility = Visibility.Visible;
 
             timer.Tick += delegate
             {
-                if (ii < 1)
+                if (goodbyeOpacity < 1)
                 {
-                    if (ll > 0)
+                    if (everythingOpacity > 0)
                     {
-                        ll -= 0.2;
-                        everything.Opacity = ll;
+                        everythingOpacity -= 0.2;
+                        everything.Opacity = everythingOpacity;
                         return;
                     }
-                    ii += 0.2;
-                    EvElse.Opacity = ii;
+                    goodbyeOpacity += 0.2;
+                    EvElse.Opacity = goodbyeOpacity;
                     return;
                 }
                 everything.Visibility = Visibility.Hidden;
@@ -347,10 +347,10 @@ namespace CryptoLight
                 timer.Interval = TimeSpan.FromMilliseconds(40);
                 timer.Tick += delegate
                 {
-                    if (ii > 0)
+                    if (goodbyeOpacity > 0)
                     {
-                        ii -= 0.25;
-                        this.Opacity = ii;
+                        goodbyeOpacity -= 0.25;
+                        this.Opacity = goodbyeOpacity;
                         return;
                     }
                     Application.Current.Shutdown();
