@@ -136,35 +136,35 @@ namespace CryptoLight
             double homeOpacity = 1, settingsOpacity = 0;
             Settings.Visibility = Visibility.Visible;
             
-            if (Properties.Settings.Default.DefaultEncryption.ToString() == "RSA")
+            if (Properties.Settings.Default.DefaultEncryption == "RSA")
             {
                 RSA.IsChecked = true;
-            } else if ((Properties.Settings.Default.DefaultEncryption.ToString() == "AES"))
+            } else if (Properties.Settings.Default.DefaultEncryption == "AES")
             {
                 AES.IsChecked = true;
             }
             else { Ask.IsChecked = true; }
 
-            if (Properties.Settings.Default.AESKeyLength.ToString() == "128")
+            if (Properties.Settings.Default.AESKeyLength == 128)
             {
                 AES1.IsChecked = true;
             }
-            else if (Properties.Settings.Default.AESKeyLength.ToString() == "192")
+            else if (Properties.Settings.Default.AESKeyLength == 192)
             {
                 AES2.IsChecked = true;
             }
             else {
                 AES3.IsChecked = true;
             }
-            if (Properties.Settings.Default.RSAKeyLength.ToString() == "1024")
+            if (Properties.Settings.Default.RSAKeyLength == 1024)
             {
                 RSA1.IsChecked = true;
             }
-            else if (Properties.Settings.Default.RSAKeyLength.ToString() == "2048")
+            else if (Properties.Settings.Default.RSAKeyLength == 2048)
             {
                 RSA2.IsChecked = true;
             }
-            else if (Properties.Settings.Default.RSAKeyLength.ToString() == "4096")
+            else if (Properties.Settings.Default.RSAKeyLength == 4096)
             {
                 RSA3.IsChecked = true;
             }
