@@ -81,7 +81,7 @@ namespace CryptoLight
                     length = fs.Length;
                 }
 
-                if (keyLength == Convert.ToString(2048) || keyLength == Convert.ToString(4096) || keyLength == Convert.ToString(1024) || keyLength == Convert.ToString(8192))
+                if (keyLength == "2048" || keyLength == "4096" || keyLength == "1024" || keyLength == "8192")
                 {
                     PasswordEnter2 enterPass = new PasswordEnter2("", "", true);
                     
@@ -199,7 +199,7 @@ namespace CryptoLight
                     length = fs.Length;
                 }
 
-                if (keyLength == Convert.ToString(2048) || keyLength == Convert.ToString(4096) || keyLength == Convert.ToString(1024) || keyLength == Convert.ToString(8192))
+                if (keyLength == "2048" || keyLength == "4096" || keyLength == "1024" || keyLength == "8192")
                 {
                     PasswordEnter2 enterPass = new PasswordEnter2("", "", true);
                 
